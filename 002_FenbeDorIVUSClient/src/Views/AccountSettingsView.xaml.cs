@@ -1,0 +1,21 @@
+using System.CodeDom.Compiler;
+using System.Diagnostics.CodeAnalysis;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Interop;
+using System.Windows.Markup;
+using System.Windows.Media.Animation;
+using FenbeDor.IVUS.Client.Views;
+
+namespace FenbeDor.IVUS.Client.Views;
+
+public partial class AccountSettingsView : UserControl
+{
+    /// <summary>
+    /// Code-behind only loads the XAML; the behavior is in the view model.
+    /// </summary>
+    public AccountSettingsView()
+    {
+        InitializeComponent();
+    }
+}
