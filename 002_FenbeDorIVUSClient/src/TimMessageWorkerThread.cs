@@ -4,7 +4,6 @@ using Autofac;
 using Caliburn.Micro;
 using FenbeDor.IVUS.Client.Views;
 using FenbeDor.IVUS.Core;
-using FenbeDor.IVUS.Widgets.ViewModel;
 using FenbeDorMixedRealityRTC.Signaling;
 using Microsoft.Win32;
 using TIM;
@@ -146,19 +145,19 @@ public class TimMessageWorkerThread : ISingletonDependency
     {
         switch (timElemType)
         {
-            case TIMElemType.TIMCustomElem:
+            case TIMElemType.kTIMElem_Custom:
                 OnProcessElemCustomEvent(message, elem);
                 break;
-            case TIMElemType.TIMFriendChangeElem:
+            case TIMElemType.kTIMElem_FriendChange:
                 OnProcessFriendChangeElem(message, elem);
                 break;
-            case TIMElemType.TIMProfileChangeElem:
+            case TIMElemType.kTIMElem_ProfileChange:
                 OnProcessProfileChangeElem(message, elem);
                 break;
-            case TIMElemType.TIMGroupReportElem:
+            case TIMElemType.kTIMElem_GroupReport:
                 OnProcessGroupReportElem(message, elem);
                 break;
-            case TIMElemType.TIMGroupTipsElem:
+            case TIMElemType.kTIMElem_GroupTips:
                 OnProcessGroupTipsElem(message, elem);
                 break;
         }
@@ -199,22 +198,22 @@ public class TimMessageWorkerThread : ISingletonDependency
     private async Task OnProcessCallStatus(CallStatus callStatus, Message message,
         CustomConsultationInfo customConsultationInfo)
     {
-        // Busy, Unknown and any unlisted status all fall through to the unknown hang-up event.
+        // Unknown and any unlisted status fall through to the unknown hang-up event.
         switch (callStatus)
         {
-            case CallStatus.CallStatusAccept:
+            case CallStatus.DIALING:
                 OnConDiaLing(message, customConsultationInfo);
                 break;
-            case CallStatus.CallStatusCancel:
+            case CallStatus.CANCEL:
                 await OnConHandUp(message, customConsultationInfo);
                 break;
-            case CallStatus.CallStatusKeepState:
+            case CallStatus.CHANGE:
                 await OnConChangeSignalInfo(message, customConsultationInfo);
                 break;
-            case CallStatus.CallStatusLineBusy:
+            case CallStatus.LINE_BUSY:
                 await OnLineBusy(message, customConsultationInfo);
                 break;
-            case CallStatus.CallStatusReject:
+            case CallStatus.REJECT:
                 await OnReject(message, customConsultationInfo);
                 break;
             default:
@@ -250,7 +249,7 @@ public class TimMessageWorkerThread : ISingletonDependency
             //已经展示了窗体 现在是正忙状态
             if (_conRequestViewModel != null && _customConsultationInfo == null)
             {
-                newCustomInfo.Call_Status = CallStatus.CallStatusLineBusy;
+                newCustomInfo.Call_Status = CallStatus.LINE_BUSY;
                 TImSdkService.GetInstance.TIMMsgSendConsultationMsg(message.Message_Conv_Id,
                     newCustomInfo);
             }
@@ -264,7 +263,7 @@ public class TimMessageWorkerThread : ISingletonDependency
 
                 // OnConHandUp may close the dialog and null the field while it is open. In that
                 // case the result reads as null and Unknown is sent back.
-                if (_conRequestViewModel?.CallNotConnectedType == CallNotConnectedType.Accept)
+                if (_conRequestViewModel?.CallNotConnectedType == CallNotConnectedType.Accepted)
                 {
                     // Remembered so that ConHangUpBySelf can later send Cancel to the invite list.
                     _customConsultationInfo = newCustomInfo;
@@ -275,9 +274,9 @@ public class TimMessageWorkerThread : ISingletonDependency
                 {
                     newCustomInfo.Call_Status = _conRequestViewModel?.CallNotConnectedType switch
                     {
-                        CallNotConnectedType.Reject => CallStatus.CallStatusReject,
-                        CallNotConnectedType.Busy => CallStatus.CallStatusBusy,
-                        _ => CallStatus.CallStatusUnknown
+                        CallNotConnectedType.Rejected => CallStatus.REJECT,
+                        CallNotConnectedType.Busy => CallStatus.LINE_BUSY,
+                        _ => CallStatus.UNKNOWN
                     };
                     TImSdkService.GetInstance.TIMMsgSendConsultationMsg(message.Message_Conv_Id, newCustomInfo);
                 }
@@ -325,7 +324,7 @@ public class TimMessageWorkerThread : ISingletonDependency
         {
             // The finally clause clears the call state even when a send throws.
             if (_customConsultationInfo == null) return;
-            _customConsultationInfo.Call_Status = CallStatus.CallStatusCancel;
+            _customConsultationInfo.Call_Status = CallStatus.CANCEL;
             // Each invitee gets its own Cancel message.
             foreach (var inviteUid in _customConsultationInfo.inviteList)
                 TImSdkService.GetInstance.TIMMsgSendConsultationMsg(inviteUid, _customConsultationInfo);
@@ -355,8 +354,8 @@ public class TimMessageWorkerThread : ISingletonDependency
         var customInfo = new CustomConsultationInfo
         {
             Call_Id = Guid.NewGuid().ToString(),
-            Call_Type = CallType.CallTypeMeeting,
-            Call_Status = CallStatus.CallStatusAccept,
+            Call_Type = CallType.VideoCall,
+            Call_Status = CallStatus.DIALING,
             inviteList = inviteList,
             Room_Id = roomId
         };

@@ -1,10 +1,6 @@
 using Caliburn.Micro;
 using FenbeDor.IVUS.ApiServices;
-using FenbeDor.IVUS.Client.Core;
-using FenbeDor.IVUS.Client.Private;
-using FenbeDor.IVUS.Core.Extensions;
 using FenbeDor.IVUS.Core.Helpers;
-using FenbeDor.IVUS.Core.Socket;
 using FenbeDor.IVUS.NativeLib;
 using FenbeDor.IVUS.Widgets;
 using Microsoft.Win32;

@@ -18,7 +18,6 @@ using Volo.Abp.ObjectMapping;
 using TIM;
 using Microsoft.Extensions.Logging;
 using DynamicData.Binding;
-using FenbeDor.IVUS.Client.Clients;
 
 namespace FenbeDor.IVUS.Client.Views;
 

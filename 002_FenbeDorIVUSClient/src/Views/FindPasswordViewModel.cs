@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using ELab.Log4Net;
 using FenbeDor.IVUS.ApiServices;
 using FenbeDor.IVUS.Client.Common;
 using FenbeDor.IVUS.Core;
@@ -38,13 +37,13 @@ public class FindPasswordViewModel : Screen, ITransientDependency
         {
             if (Equals(_closeAction, value)) return;
             _closeAction = value;
-            OnPropertyChanged();
+            NotifyOfPropertyChange();
         }
     }
 
-    public Action<bool, string> BusyAction { get => _busyAction; set { if (Equals(_busyAction, value)) return; _busyAction = value; OnPropertyChanged(); } }
-    public string UserPhone { get => _userPhone; set { if (string.Equals(_userPhone, value)) return; _userPhone = value; OnPropertyChanged(); } }
-    public string SmsCode { get => _smsCode; set { if (string.Equals(_smsCode, value)) return; _smsCode = value; OnPropertyChanged(); } }
+    public Action<bool, string> BusyAction { get => _busyAction; set { if (Equals(_busyAction, value)) return; _busyAction = value; NotifyOfPropertyChange(); } }
+    public string UserPhone { get => _userPhone; set { if (string.Equals(_userPhone, value)) return; _userPhone = value; NotifyOfPropertyChange(); } }
+    public string SmsCode { get => _smsCode; set { if (string.Equals(_smsCode, value)) return; _smsCode = value; NotifyOfPropertyChange(); } }
     public int SendSmsSenconds
     {
         get => _sendSmsSeconds;
@@ -52,12 +51,12 @@ public class FindPasswordViewModel : Screen, ITransientDependency
         {
             if (_sendSmsSeconds == value) return;
             _sendSmsSeconds = value;
-            OnPropertyChanged();
+            NotifyOfPropertyChange();
         }
     }
-    public string SendSmsButtonContent { get => _sendSmsButtonContent; set { if (string.Equals(_sendSmsButtonContent, value)) return; _sendSmsButtonContent = value; OnPropertyChanged(); } }
-    public string Password { get => _password; set { if (string.Equals(_password, value)) return; _password = value; OnPropertyChanged(); } }
-    public string ComPassword { get => _comPassword; set { if (string.Equals(_comPassword, value)) return; _comPassword = value; OnPropertyChanged(); } }
+    public string SendSmsButtonContent { get => _sendSmsButtonContent; set { if (string.Equals(_sendSmsButtonContent, value)) return; _sendSmsButtonContent = value; NotifyOfPropertyChange(); } }
+    public string Password { get => _password; set { if (string.Equals(_password, value)) return; _password = value; NotifyOfPropertyChange(); } }
+    public string ComPassword { get => _comPassword; set { if (string.Equals(_comPassword, value)) return; _comPassword = value; NotifyOfPropertyChange(); } }
 
     private string _sendSmsButtonContent = "获取验证码";
 

@@ -5,7 +5,6 @@ using FenbeDor.IVUS.ApiServices;
 using FenbeDor.IVUS.Client.Common;
 using FenbeDor.IVUS.Client.Contracts;
 using FenbeDor.IVUS.Core;
-using FenbeDor.IVUS.NativeLib.Extensions;
 using Volo.Abp.ObjectMapping;
 
 namespace FenbeDor.IVUS.Client.Views;

@@ -1,6 +1,5 @@
 using Autofac;
 using Caliburn.Micro;
-using ELab.Log4Net;
 using FenbeDor.IVUS.ApiServices;
 using FenbeDor.IVUS.Client.Common;
 using FenbeDor.IVUS.Core;
@@ -113,13 +112,13 @@ public class LoginViewModel : Screen, ITransientDependency
     }
 
     private bool _isSavePassword = false;
-    public bool IsSavePassword { get => _isSavePassword; set { if (_isSavePassword == value) return; _isSavePassword = value; OnPropertyChanged(); } }
+    public bool IsSavePassword { get => _isSavePassword; set { if (_isSavePassword == value) return; _isSavePassword = value; NotifyOfPropertyChange(); } }
 
     private string _loginUserPhone;
-    public string LoginUserPhone { get => _loginUserPhone; set { if (string.Equals(_loginUserPhone, value)) return; _loginUserPhone = value; OnPropertyChanged(); } }
+    public string LoginUserPhone { get => _loginUserPhone; set { if (string.Equals(_loginUserPhone, value)) return; _loginUserPhone = value; NotifyOfPropertyChange(); } }
 
     private string _loginPassword;
-    public string LoginPassword { get => _loginPassword; set { if (string.Equals(_loginPassword, value)) return; _loginPassword = value; OnPropertyChanged(); } }
+    public string LoginPassword { get => _loginPassword; set { if (string.Equals(_loginPassword, value)) return; _loginPassword = value; NotifyOfPropertyChange(); } }
 
     private bool _isShowSmsLogin = false;
     public bool IsShowSmsLogin
@@ -129,25 +128,25 @@ public class LoginViewModel : Screen, ITransientDependency
         {
             if (_isShowSmsLogin == value) return;
             _isShowSmsLogin = value;
-            OnPropertyChanged();
+            NotifyOfPropertyChange();
             LoginErrorMessage = "";
         }
     }
 
     private string _loginErrorMessage = "";
-    public string LoginErrorMessage { get => _loginErrorMessage; set { if (string.Equals(_loginErrorMessage, value)) return; _loginErrorMessage = value; OnPropertyChanged(); } }
+    public string LoginErrorMessage { get => _loginErrorMessage; set { if (string.Equals(_loginErrorMessage, value)) return; _loginErrorMessage = value; NotifyOfPropertyChange(); } }
 
     private string _loginSmsCode;
-    public string LoginSmsCode { get => _loginSmsCode; set { if (string.Equals(_loginSmsCode, value)) return; _loginSmsCode = value; OnPropertyChanged(); } }
-    public string SendSmsButtonContent { get => _sendSmsButtonContent; set { if (string.Equals(_sendSmsButtonContent, value)) return; _sendSmsButtonContent = value; OnPropertyChanged(); } }
-    public int SendSmsSeconds { get => _sendSmsSeconds; set { if (_sendSmsSeconds == value) return; _sendSmsSeconds = value; OnPropertyChanged(); } }
-    public bool IsSendSmsEnable { get => _isSendSmsEnable; set { if (_isSendSmsEnable == value) return; _isSendSmsEnable = value; OnPropertyChanged(); } }
-    public string LoadingWaitText { get => _loadingWaitText; set { if (string.Equals(_loadingWaitText, value)) return; _loadingWaitText = value; OnPropertyChanged(); } }
-    public bool CanLogin { get => _canLogin; set { if (_canLogin == value) return; _canLogin = value; OnPropertyChanged(); } }
-    public bool IsShowForget { get => _isShowForget; set { if (_isShowForget == value) return; _isShowForget = value; OnPropertyChanged(); } }
-    public Screen ForgetView { get => _forgetView; set { if (Equals(_forgetView, value)) return; _forgetView = value; OnPropertyChanged(); } }
-    public bool IsShowNoUser { get => _isShowNoUser; set { if (_isShowNoUser == value) return; _isShowNoUser = value; OnPropertyChanged(); } }
-    public BindableCollection<AccountInfo> LoginedAccounts { get => _loginedAccounts; set { if (Equals(_loginedAccounts, value)) return; _loginedAccounts = value; OnPropertyChanged(); } }
+    public string LoginSmsCode { get => _loginSmsCode; set { if (string.Equals(_loginSmsCode, value)) return; _loginSmsCode = value; NotifyOfPropertyChange(); } }
+    public string SendSmsButtonContent { get => _sendSmsButtonContent; set { if (string.Equals(_sendSmsButtonContent, value)) return; _sendSmsButtonContent = value; NotifyOfPropertyChange(); } }
+    public int SendSmsSeconds { get => _sendSmsSeconds; set { if (_sendSmsSeconds == value) return; _sendSmsSeconds = value; NotifyOfPropertyChange(); } }
+    public bool IsSendSmsEnable { get => _isSendSmsEnable; set { if (_isSendSmsEnable == value) return; _isSendSmsEnable = value; NotifyOfPropertyChange(); } }
+    public string LoadingWaitText { get => _loadingWaitText; set { if (string.Equals(_loadingWaitText, value)) return; _loadingWaitText = value; NotifyOfPropertyChange(); } }
+    public bool CanLogin { get => _canLogin; set { if (_canLogin == value) return; _canLogin = value; NotifyOfPropertyChange(); } }
+    public bool IsShowForget { get => _isShowForget; set { if (_isShowForget == value) return; _isShowForget = value; NotifyOfPropertyChange(); } }
+    public Screen ForgetView { get => _forgetView; set { if (Equals(_forgetView, value)) return; _forgetView = value; NotifyOfPropertyChange(); } }
+    public bool IsShowNoUser { get => _isShowNoUser; set { if (_isShowNoUser == value) return; _isShowNoUser = value; NotifyOfPropertyChange(); } }
+    public BindableCollection<AccountInfo> LoginedAccounts { get => _loginedAccounts; set { if (Equals(_loginedAccounts, value)) return; _loginedAccounts = value; NotifyOfPropertyChange(); } }
 
     private string _sendSmsButtonContent = "获取验证码";
     private bool _canLogin = true;
