@@ -4,7 +4,6 @@ using Autofac;
 using Caliburn.Micro;
 using FenbeDor.IVUS.Client.Views;
 using FenbeDor.IVUS.Core;
-using FenbeDorMixedRealityRTC.Signaling;
 using Microsoft.Win32;
 using TIM;
 using Volo.Abp.DependencyInjection;
