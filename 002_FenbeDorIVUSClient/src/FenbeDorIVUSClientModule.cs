@@ -48,6 +48,7 @@ namespace FenbeDor.IVUS.Client
             builder.RegisterType<ImproviseRemoteControlViewModel>().As<IShellModule>().SingleInstance();
 
             builder.RegisterType<SettingsViewModel>().As<IShellModule>().SingleInstance();
+            builder.RegisterType<AccountSettingsViewModel>().As<ISettingsModule>().SingleInstance();
             builder.RegisterType<AboutViewModel>().As<ISettingsModule>().SingleInstance();
             builder.RegisterType<BasicSettingsViewModel>().As<ISettingsModule>().SingleInstance();
 
