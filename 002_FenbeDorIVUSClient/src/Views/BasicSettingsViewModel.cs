@@ -320,11 +320,13 @@ public class BasicSettingsViewModel : Screen, ISettingsModule, IHaveIndex
     public void SetSpeakDevice()
     {
         TRTCCloudExtension.Instance.SetAudioDevice(0, CurrentSpeak.DeviceId);
+        INIHelper.Write(ConfigPath.INI_Section, ConfigPath.INI_Audio_Speak, CurrentSpeak.DeviceId, ConfigPath.INIPath);
     }
 
     public void SetMicDevice()
     {
         TRTCCloudExtension.Instance.SetAudioDevice(1, CurrtentMic.DeviceId);
+        INIHelper.Write(ConfigPath.INI_Section, ConfigPath.INI_Audio_Mic, CurrtentMic.DeviceId, ConfigPath.INIPath);
     }
 
     /// <summary>
