@@ -62,6 +62,27 @@ public class FindPasswordViewModel : Screen, ITransientDependency
 
     public async void SendSmsCode()
     {
+        if (SendSmsSenconds > 0) return;
+        var checkPhoneResult = LoginVerification.Phone(UserPhone);
+        if (!checkPhoneResult.IsSuccess)
+        {
+            Execute.OnUIThread(() => MessageWindow.Show(checkPhoneResult.ErrorMessage, MessageIcon.Warn));
+            return;
+        }
+
+        var res = await _userRepository.SendSmsCode(UserPhone);
+        if (!res.IsSuccess)
+        {
+            Execute.OnUIThread(() => MessageWindow.Show(res.StatusMessage, MessageIcon.Error));
+            return;
+        }
+        // 60 秒后可重新获取
+        for (SendSmsSenconds = 60; SendSmsSenconds > 0; SendSmsSenconds--)
+        {
+            UpdateSendSmsButtonContent(SendSmsSenconds);
+            await Task.Delay(1000);
+        }
+        ResetSmsButtonContent();
     }
 
 

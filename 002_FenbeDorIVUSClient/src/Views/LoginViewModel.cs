@@ -206,8 +206,8 @@ public class LoginViewModel : Screen, ITransientDependency
                         FenbeDorSettings.Config.Account = LoginUserPhone;
                         FenbeDorSettings.Config.Password = string.Empty;
                     }
-                    FenbeDorSettings.Config.Save();
                     ConfigPath.SetPath();
+                    FenbeDorSettings.Config.Save();
 
                     var userResponse = await _userRepository.GetSelfInfo();
                     if (userResponse.IsSuccess)
@@ -252,6 +252,22 @@ public class LoginViewModel : Screen, ITransientDependency
 
     public async Task SendSmsEvent()
     {
+        if (!IsSendSmsEnable) return;
+        IsSendSmsEnable = false;
+        var result = await _userRepository.SendSmsCode(LoginUserPhone);
+        if (!result.IsSuccess)
+        {
+            LoginErrorMessage = result.StatusMessage;
+            ResetSmsButtonContent();
+            return;
+        }
+        // 60 秒后可重新获取
+        for (SendSmsSeconds = 60; SendSmsSeconds > 0; SendSmsSeconds--)
+        {
+            UpdateSendSmsButtonContent(SendSmsSeconds);
+            await Task.Delay(1000);
+        }
+        ResetSmsButtonContent();
     }
 
     private void UpdateSendSmsButtonContent(int sec)
