@@ -238,7 +238,7 @@ public class TimMessageWorkerThread : ISingletonDependency
     #region
 
     /// <summary>
-    /// An Accept status from the other side is an incoming call invitation. It is handled on the UI
+    /// A DIALING status from the other side is an incoming call invitation. It is handled on the UI
     /// thread because it may open a dialog.
     /// </summary>
     private void OnConDiaLing(Message message, CustomConsultationInfo newCustomInfo)
@@ -348,7 +348,7 @@ public class TimMessageWorkerThread : ISingletonDependency
     //自己得到发送请求
     public async Task ConCreateBySelf(uint roomId, string[] inviteList)
     {
-        // A new Call_Id per call. The Accept status here is what the receiver treats as an
+        // A new Call_Id per call. The DIALING status here is what the receiver treats as an
         // invitation.
         var customInfo = new CustomConsultationInfo
         {

@@ -10,15 +10,13 @@ namespace FenbeDor.IVUS.Client.Common
     /// </summary>
     public class WavSoundPlayService : ISingletonDependency
     {
-        private readonly SoundPlayer _soundPlayer;
+        private SoundPlayer _player;
         private bool _isLooping;
 
         //定义一个object作为线程锁使用。
 
-        public WavSoundPlayService()
-        {
-            _soundPlayer = new SoundPlayer();
-        }
+        // 首次播放时才创建（SoundPlayer 只能在 Windows 上创建）
+        private SoundPlayer _soundPlayer => _player ??= new SoundPlayer();
         private static readonly Object _padlock = new Object();
         public void PlayLooping(string path)
         {
@@ -66,7 +64,7 @@ namespace FenbeDor.IVUS.Client.Common
 
         public void Stop()
         {
-            if (!string.IsNullOrEmpty(_soundPlayer.SoundLocation) || _soundPlayer.Stream != null)
+            if (_player != null && (!string.IsNullOrEmpty(_player.SoundLocation) || _player.Stream != null))
             {
                 _soundPlayer.Stop();
             }
