@@ -369,7 +369,8 @@ namespace FenbeDor.IVUS.Client
       
         /// <summary>
         /// Runs on a background task and is not awaited, so errors here never reach the caller.
-        /// Each stored local record is sent to CloseErrorMeet with its Id and TotalTime.
+        /// Each stored local record is sent to CloseErrorMeet with its Id and TotalTime, then removed
+        /// once the server has answered (a refusal means the meeting has already ended).
         /// </summary>
         private void LocalMeetRecordOperation() 
         {
@@ -381,6 +382,7 @@ namespace FenbeDor.IVUS.Client
                 {
                   
                     var meetResult = await _conduitRepository.CloseErrorMeet(item.Id, item.TotalTime);
+                    await repository.Delete(item.Id);
                 }
             });
         }
