@@ -43,6 +43,8 @@ namespace FenbeDorIVUS.Tests.Client.Shell
             Assert.IsType<DeviceListViewModel>(shell.ActiveItem);
             var cache = Get<CacheAccessor>();
             await Until(() => cache.AllFriends.Any(f => f.Idenitifer == "shell_friend") && cache.Iinvites.Any(i => i.Idenitifer == "shell_applicant"));
+            // A request of a moment ago shows its time, not the expired mark.
+            Assert.NotEqual("已过期", cache.Iinvites.Single(i => i.Idenitifer == "shell_applicant").AddTime);
             await Until(() => local.GetLocalMeetRecords(1).Result.Count == 0);
             var meetup = Server.Services.GetRequiredService<ApiStore>().Meetups.Single(m => m.Id == open);
             Assert.Equal(90, meetup.TotalTime);
