@@ -53,6 +53,9 @@ namespace FenbeDorIVUS.Tests.Client
             await App.ShutdownAsync();
             App.Dispose();
             await Server.DisposeAsync();
+            // MessageMediator keeps its listeners in a static dictionary: a new program starts with none.
+            ((System.Collections.IDictionary)typeof(MessageMediator).GetField("messageDelegateDic",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
             if (Directory.Exists(DataFolder)) Directory.Delete(DataFolder, true);
         }
 
