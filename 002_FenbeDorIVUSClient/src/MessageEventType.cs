@@ -40,7 +40,8 @@ namespace FenbeDor.IVUS.Client
 
     public enum NotifyWindowResult
     {
-        OK,
-        Cancel
+        // 默认值：未点按钮就关闭的对话框不算确定
+        Cancel,
+        OK
     }
 }

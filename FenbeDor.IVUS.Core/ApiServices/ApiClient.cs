@@ -18,7 +18,7 @@ namespace FenbeDor.IVUS.ApiServices
 
         public ApiClient(IConfiguration configuration)
         {
-            var baseUrl = configuration[BaseUrlKey] ?? "http://127.0.0.1:5080";
+            var baseUrl = configuration[BaseUrlKey];
             _http = new HttpClient { BaseAddress = new Uri(baseUrl.TrimEnd('/') + "/") };
         }
 

@@ -28,10 +28,10 @@ namespace FenbeDor.IVUS.ApiServices
         public Task<ApiResult<DeviceList>> GetAuthedDevices(long userId) => _api.GetAsync<DeviceList>($"api/device/authed?userId={userId}");
 
         public Task<ApiResult<bool>> CheckDeviceCode(string code) =>
-            _api.GetAsync<bool>($"api/device/check-code?code={Uri.EscapeDataString(code)}");
+            _api.GetAsync<bool>($"api/device/check-code?code={Uri.EscapeDataString(code ?? "")}");
 
         public Task<ApiResult<bool>> CheckDeviceAuthed(string code) =>
-            _api.GetAsync<bool>($"api/device/check-authed?code={Uri.EscapeDataString(code)}");
+            _api.GetAsync<bool>($"api/device/check-authed?code={Uri.EscapeDataString(code ?? "")}");
 
         public Task<ApiResult<DeviceCheckResult>> CheckDevicePwd(string code, string verificationCode) =>
             _api.PostAsync<DeviceCheckResult>("api/device/check-pwd", new { code, verifyCode = verificationCode });

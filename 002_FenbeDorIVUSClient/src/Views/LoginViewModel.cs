@@ -252,7 +252,7 @@ public class LoginViewModel : Screen, ITransientDependency
 
     public async Task SendSmsEvent()
     {
-        if (!IsSendSmsEnable) return;
+        if (!IsSendSmsEnable || SendSmsSeconds > 0) return;
         IsSendSmsEnable = false;
         var result = await _userRepository.SendSmsCode(LoginUserPhone);
         if (!result.IsSuccess)

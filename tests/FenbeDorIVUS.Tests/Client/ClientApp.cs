@@ -37,7 +37,8 @@ namespace FenbeDorIVUS.Tests.Client
                 {
                     ["ApiOptions:BaseUrl"] = url,
                     ["ApiOptions:DataFolder"] = DataFolder,
-                    ["SignalrOptions:HubUrl"] = url + BackendServer.HubPath
+                    ["SignalrOptions:HubUrl"] = url + BackendServer.HubPath,
+                    ["RtcOptions:IceServers:0"] = "stun:localhost:3478"
                 }).Build();
             App = await AbpApplicationFactory.CreateAsync<TestClientModule>(options =>
             {

@@ -1,6 +1,8 @@
 using FenbeDor.IVUS.Client;
 using FenbeDor.IVUS.Client.Contracts;
 using FenbeDor.IVUS.Client.Views;
+using Microsoft.Extensions.Options;
+using MixedRealityRTC;
 using Xunit;
 
 namespace FenbeDorIVUS.Tests.Client
@@ -11,7 +13,8 @@ namespace FenbeDorIVUS.Tests.Client
         [Fact]
         public async Task Container_resolves_the_start_and_the_licence_check_refuses()
         {
-            Assert.NotNull(Get<LoginViewModel>());
+            Get<LoginViewModel>(); // 解析不了即抛出
+            Assert.Single(Get<IOptions<RtcOptions>>().Value.IceServers); // 配置节只绑定一次
             Assert.Equal(
                 new[] { typeof(DeviceListViewModel), typeof(ImproviseRemoteControlViewModel), typeof(RCRecordViewModel), typeof(SettingsViewModel) },
                 Get<IEnumerable<IShellModule>>().OrderBy(m => m.Index).Select(m => m.GetType()));

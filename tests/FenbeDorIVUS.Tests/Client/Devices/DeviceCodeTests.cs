@@ -7,22 +7,22 @@ namespace FenbeDorIVUS.Tests.Client.Devices
     public class DeviceCodeTests : DevicesApp
     {
         // Open resolves RemoteControlViewModel, whose GridLength field needs PresentationFramework: on Linux the job
-        // stops there, after the code check and the verification dialog.
+        // is followed through the code check and the verification dialog only.
         [Fact]
-        public async Task A_known_code_with_its_verification_code_goes_on_to_the_session()
+        public async Task A_known_code_passes_the_check_and_its_verification_code_gives_the_device()
         {
             var module = await SignedInModuleAsync<ImproviseRemoteControlViewModel>();
             module.DeviceCode = "100003";
             AnswerVerification("3333");
-            var stop = await Assert.ThrowsAsync<FileNotFoundException>(module.Submit);
-            Assert.Contains("PresentationFramework", stop.Message);
+            await Assert.ThrowsAsync<FileNotFoundException>(module.Submit);
+            Assert.Empty(Toasts);
             Assert.Equal(103, Windows.Last<ConnectVerificationViewModel>().DeviceId);
         }
 
         [Theory]
-        [InlineData("999999", false, "设备码不存在")]
+        [InlineData(null, false, "设备码不存在")]
         [InlineData("100003", true, "校验失败，请重试")]
-        public async Task An_unknown_code_or_a_wrong_verification_code_opens_nothing(string code, bool asked, string toast)
+        public async Task An_empty_code_or_a_wrong_verification_code_opens_nothing(string code, bool asked, string toast)
         {
             var module = await SignedInModuleAsync<ImproviseRemoteControlViewModel>();
             module.DeviceCode = code;

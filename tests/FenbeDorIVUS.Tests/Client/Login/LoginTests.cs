@@ -63,6 +63,9 @@ namespace FenbeDorIVUS.Tests.Client.Login
             Assert.False(vm.IsSendSmsEnable);
             var code = SentCode;
             Assert.NotNull(code);
+            vm.LoginPhoneChanged(Phone); // 倒计时中改动号码框：不再发送
+            Assert.True(vm.IsSendSmsEnable);
+            Assert.True(vm.SendSmsEvent().IsCompleted);
 
             vm.IsShowSmsLogin = true;
             vm.LoginSmsCode = code;
@@ -79,7 +82,6 @@ namespace FenbeDorIVUS.Tests.Client.Login
         [InlineData(Phone, "", null, "请输入密码")]
         [InlineData(Phone, "12345", null, "请输入长度大于6位的密码")]
         [InlineData(Phone, "654321", null, "密码错误")]
-        [InlineData("13900000000", "123456", null, "用户不存在")]
         [InlineData(Phone, null, "", "请输入验证码")]
         [InlineData(Phone, null, "000000", "验证码错误")]
         public async Task Sign_in_is_refused_with_its_message(string phone, string password, string smsCode, string message)

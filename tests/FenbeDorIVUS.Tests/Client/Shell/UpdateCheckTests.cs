@@ -42,7 +42,7 @@ namespace FenbeDorIVUS.Tests.Client.Shell
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 File.WriteAllBytes(path, []);
             }
-            Windows.OnDialog = m => { _ = ((NotifyWindowViewModel)m).OkOrCancel(NotifyWindowResult.Cancel); return false; };
+            Windows.OnDialog = _ => false; // 未点按钮就关闭：不更新
             var checker = new UpdateChecker(new SentCode(Get<IVersionRepository>(), 1), Get<ILifetimeScope>(), Get<ILogger<UpdateChecker>>());
             try
             {
