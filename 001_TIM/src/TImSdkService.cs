@@ -39,7 +39,7 @@ namespace TIM
         public ITIMGroupCallback tIMGroupCallback { get; set; }
 
         /// <summary>
-        /// 读配置文件初始化 SDK 并注册新消息、会话事件；配置文件缺失或无效时返回 TIM_ERR_CONFIG
+        /// 读配置文件初始化 SDK 并注册新消息、会话、被踢下线和签名过期事件；配置文件缺失或无效时返回 TIM_ERR_CONFIG
         /// </summary>
         public TIMResult InitTImSdk(int sdkAppId)
         {
@@ -58,6 +58,8 @@ namespace TIM
             ImSdkApi.SetNewMessageCallback(json => tIMsgCallback?.OnTIMRecvNewMsg(json.StringToObject<List<Message>>()));
             ImSdkApi.SetConvEventCallback((convEvent, json) =>
                 tIMConvCallback?.OnNewConvNotify((TIMConvEvent)convEvent, json.StringToObject<List<ConvInfo>>()));
+            ImSdkApi.SetKickedOfflineCallback(() => tIMKickedOfflineCallabck?.OnTIMKickedOfflineNotifyEvent());
+            ImSdkApi.SetUserSigExpiredCallback(() => tIMLoginCallabck?.OnTIMUserSigExpiredCallback());
             return Result(ImSdkApi.SetConfig(setting.tIMSetConfig.ToJsonString(), null));
         }
 

@@ -134,7 +134,7 @@ namespace FenbeDor.IVUS.Client
         /// <summary>
         /// Signs out of the chat SDK and removes subscriptions before any exit. If _isShutDown is
         /// still true, the process ends here, so the base deactivation only runs after a logout
-        /// that reopens the login window.
+        /// or a kick offline that reopens the login window.
         /// </summary>
         protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
@@ -268,8 +268,8 @@ namespace FenbeDor.IVUS.Client
         }
 
         /// <summary>
-        /// The login window opens before the shell closes. _isShutDown is left true, so
-        /// OnDeactivateAsync still reaches Environment.Exit.
+        /// The login window opens before the shell closes. Clearing _isShutDown, as a logout
+        /// does, keeps OnDeactivateAsync from ending the process under that window.
         /// </summary>
         public async void OnTIMKickedOfflineNotifyEvent()
         {
@@ -277,6 +277,7 @@ namespace FenbeDor.IVUS.Client
 
             var vm1 = _lifetimeScope.Resolve<LoginViewModel>();
             await _windowManager.ShowWindowAsync(vm1);
+            _isShutDown = false;
             await TryCloseAsync();
         }
         #endregion

@@ -1,9 +1,10 @@
 // 替身：IM SDK 的原生 C 接口（TImSdkService 调用的部分）及其背后的 IM 云。
 // Stand-in for the IM SDK's native C API as TImSdkService calls it: JSON strings in, a callback with code, desc and
 // JSON out, events as JSON, all called back in order on the SDK's own thread. Plain in-process IM cloud: login
-// succeeds for any identifier; profiles, friends and pendencies come from what this process was given (added friends
-// are kept); a message sent to an identifier logged in within this process reaches that identifier's receive
-// callback; nothing leaves the process.
+// succeeds for any identifier, and a newer login of the identifier logged in ends the older session, which hears
+// kicked-offline; profiles, friends and pendencies come from what this process was given (added friends are kept); a
+// message sent to an identifier logged in within this process reaches that identifier's receive callback, one sent to
+// any other identifier goes to the device stand-in (IvusDevice); nothing leaves the process.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -36,6 +37,7 @@ namespace ImSDK
         private static ulong seq;
         private static Action<string> onNewMessages;
         private static Action<int, string> onConvEvent;
+        private static Action onKickedOffline, onUserSigExpired;
 
         private record Friend(string Owner, string Id, string Remark, string Wording, long Time);
         private record Pendency(string From, string To, string Wording, long Time, ulong Seq);
@@ -59,7 +61,7 @@ namespace ImSDK
 
         public static int Uninit()
         {
-            lock (sync) (inited, self, onNewMessages, onConvEvent) = (false, null, null, null);
+            lock (sync) (inited, self, onNewMessages, onConvEvent, onKickedOffline, onUserSigExpired) = (false, null, null, null, null, null);
             return Ok;
         }
 
@@ -75,6 +77,18 @@ namespace ImSDK
             lock (sync) onConvEvent = callback;
         }
 
+        /// <summary>被踢下线事件：同一标识在别处登录</summary>
+        public static void SetKickedOfflineCallback(Action callback)
+        {
+            lock (sync) onKickedOffline = callback;
+        }
+
+        /// <summary>签名过期事件（替身不校验签名，不会过期）</summary>
+        public static void SetUserSigExpiredCallback(Action callback)
+        {
+            lock (sync) onUserSigExpired = callback;
+        }
+
         /// <summary>全局配置；用到 kTIMSetConfigIsLogOutputConsole（调用日志输出到控制台）</summary>
         public static int SetConfig(string configJson, ImCallback cb)
         {
@@ -86,12 +100,14 @@ namespace ImSDK
             }
         }
 
-        /// <summary>任何标识都能登录，签名不校验</summary>
+        /// <summary>任何标识都能登录，签名不校验；已登录的标识再次登录时，先前的会话先收到被踢下线</summary>
         public static int Login(string identifier, string userSig, ImCallback cb)
         {
             lock (sync)
             {
                 int code = !inited ? ErrNotInit : string.IsNullOrEmpty(identifier) ? ErrParam : Ok;
+                var kicked = code == Ok && self == identifier ? onKickedOffline : null;
+                if (kicked != null) calls.Add(kicked);
                 if (code == Ok) self = identifier;
                 return Reply(cb, code, null);
             }
@@ -225,7 +241,7 @@ namespace ImSDK
             return code;
         }
 
-        // 收到消息：单聊记入收方会话（未读加一），收方在本进程登录着才回调新消息
+        // 收到消息：单聊记入收方会话（未读加一），收方在本进程登录着才回调新消息，否则交给设备替身
         private static void Deliver(string to, string convId, int convType, JObject message)
         {
             message["Message_Conv_Id"] = convId;
@@ -234,6 +250,7 @@ namespace ImSDK
             var handler = onNewMessages;
             string json = new JArray(message).ToString(Formatting.None);
             if (to == self && handler != null) calls.Add(() => handler(json));
+            else if (to != self && convType == ConvC2C) IvusDevice.DeviceSide.Receive(to, message);
         }
 
         // 建立或更新会话，当前登录者的会话变化触发会话事件

@@ -1,10 +1,15 @@
 // 替身：TRTC 音视频引擎与云端。只保存状态（音量、当前设备、房间、本地音视频开关），
-// 进房/退房时回调 onEnterRoom/onExitRoom，设备列表取本机的（可能为空），没有任何媒体数据。
+// 进房/退房在调用返回之后（云端往返 AnswerDelay）回调 onEnterRoom/onExitRoom，远端用户（设备替身）进入本地用户的房间时
+// 回调 onRemoteUserEnterRoom；回调交回进房时调用方的同步上下文（界面线程），没有时在线程池上。设备列表取本机的（可能为空），
+// 没有任何媒体数据。
 // Stand-in for the TRTC audio/video engine and cloud: keeps volumes, current devices and room state;
-// enterRoom/exitRoom call onEnterRoom/onExitRoom on the added callbacks; device lists are the machine's; no media.
+// enterRoom/exitRoom answer through onEnterRoom/onExitRoom after the call has returned, a remote user entering the local
+// user's room is reported through onRemoteUserEnterRoom; device lists are the machine's; no media.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace ManageLiteAV
 {
@@ -14,6 +19,10 @@ namespace ManageLiteAV
         private readonly Dictionary<string, ITRTCVideoRenderCallback> remoteViews = new Dictionary<string, ITRTCVideoRenderCallback>();
         private int captureVolume = 100, playoutVolume = 100;
         private string micId, speakerId;
+        private SynchronizationContext context;
+
+        /// <summary>云端应答的往返时间：应答总在调用返回之后到达</summary>
+        private static readonly TimeSpan AnswerDelay = TimeSpan.FromMilliseconds(100);
 
         /// <summary>当前房间参数，null 表示不在房间</summary>
         internal TRTCParams Room { get; private set; }
@@ -42,7 +51,8 @@ namespace ManageLiteAV
             bool valid = param != null && param.sdkAppId != 0 && param.roomId != 0 && !string.IsNullOrEmpty(param.userId);
             Room = valid ? param : null;
             Scene = scene;
-            foreach (var callback in callbacks.ToList()) callback.onEnterRoom(valid ? 0 : -1);
+            context = SynchronizationContext.Current;
+            Answer(callback => callback.onEnterRoom(valid ? 0 : -1));
         }
 
         public override void exitRoom()
@@ -50,7 +60,27 @@ namespace ManageLiteAV
             if (Room == null) return;
             Room = null;
             remoteViews.Clear();
-            foreach (var callback in callbacks.ToList()) callback.onExitRoom(0);
+            Answer(callback => callback.onExitRoom(0));
+        }
+
+        /// <summary>远端用户进入房间：本地用户此时在该房间才回调</summary>
+        internal void RemoteUserEnter(uint roomId, string userId) => Answer(callback =>
+        {
+            if (Room?.roomId == roomId && Room.userId != userId) callback.onRemoteUserEnterRoom(userId);
+        });
+
+        private void Answer(Action<ITRTCCloudCallback> answer)
+        {
+            var target = context;
+            Task.Delay(AnswerDelay).ContinueWith(_ =>
+            {
+                void Run(object state)
+                {
+                    foreach (var callback in callbacks.ToList()) answer(callback);
+                }
+                if (target != null) target.Post(Run, null);
+                else Run(null);
+            });
         }
 
         public override void setDefaultStreamRecvMode(bool autoRecvAudio, bool autoRecvVideo) => AutoRecv = (autoRecvAudio, autoRecvVideo);

@@ -1,5 +1,5 @@
-// Stand-in for Microsoft.MixedReality.WebRTC (not served here): the remote peer's video track. No media flows in the
-// stand-in, so I420AVideoFrameReady is never raised.
+// Stand-in for Microsoft.MixedReality.WebRTC (not served here): the remote peer's video track. Its frames are the
+// blank ones PeerConnection raises once the negotiation completes.
 namespace Microsoft.MixedReality.WebRTC
 {
     public delegate void I420AVideoFrameDelegate(I420AVideoFrame frame);
@@ -10,8 +10,8 @@ namespace Microsoft.MixedReality.WebRTC
 
         public string Name { get; }
 
-#pragma warning disable CS0067
         public event I420AVideoFrameDelegate I420AVideoFrameReady;
-#pragma warning restore CS0067
+
+        internal void RaiseFrame(I420AVideoFrame frame) => I420AVideoFrameReady?.Invoke(frame);
     }
 }

@@ -1,10 +1,11 @@
 using System.Collections.Concurrent;
 using FenbeDorSignalr;
+using Microsoft.MixedReality.WebRTC;
 
 namespace FenbeDorIVUS.Tests.Signalr
 {
-    /// <summary>Records the hub callbacks by name; WaitAsync polls for one (5 s).</summary>
-    public class CallbackRecorder : IETouchSignalrCloudCallback
+    /// <summary>Records the hub and video callbacks by name; WaitAsync polls for one (5 s).</summary>
+    public class CallbackRecorder : IETouchSignalrCloudCallback, IETouchVideoFrameCallback
     {
         private readonly ConcurrentQueue<(string Name, object Arg)> _calls = new();
 
@@ -30,5 +31,7 @@ namespace FenbeDorIVUS.Tests.Signalr
         public Task ReceiveRebootAsync() => Rec(nameof(ReceiveRebootAsync));
         public Task ReceiveRestartServerAsync() => Rec(nameof(ReceiveRestartServerAsync));
         public Task ReceiveDevicePortAsync(string[] p) => Rec(nameof(ReceiveDevicePortAsync), p);
+        public void OnFirstVideoFrameReady(string id, I420AVideoFrame f) => Rec(nameof(OnFirstVideoFrameReady), f);
+        public void OnI420AVideoFrameReady(string id, I420AVideoFrame f) => Rec(nameof(OnI420AVideoFrameReady), f);
     }
 }

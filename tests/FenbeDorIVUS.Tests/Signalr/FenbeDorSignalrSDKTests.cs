@@ -1,5 +1,6 @@
 using FenbeDor.StubServer;
 using FenbeDorSignalr;
+using Microsoft.MixedReality.WebRTC;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -30,6 +31,7 @@ namespace FenbeDorIVUS.Tests.Signalr
             var sdk = app.ServiceProvider.GetRequiredService<FenbeDorSignalrSDK>();
             var rec = new CallbackRecorder();
             sdk.AddSignalrCallBack(rec);
+            sdk.AddVideoFrameCallBack(rec);
             await sdk.InitAsync();
             return (sdk, rec);
         }
@@ -46,12 +48,15 @@ namespace FenbeDorIVUS.Tests.Signalr
         }
 
         [Fact]
-        public async Task Session_joins_the_device_negotiates_video_sends_hid_and_exits()
+        public async Task Session_joins_the_device_negotiates_video_gets_frames_sends_hid_and_exits()
         {
-            var (sdk, _) = await InRoomAsync();
+            var (sdk, rec) = await InRoomAsync();
             Assert.True(sdk.InRoom);
             for (var i = 0; i < 50 && Rooms[_sno].Answer == null; i++) await Task.Delay(20);
             Assert.Contains("a=recvonly", Rooms[_sno].Answer);
+            var first = (I420AVideoFrame)await rec.WaitAsync(nameof(rec.OnFirstVideoFrameReady));
+            Assert.True(first.width > 0 && first.dataY != IntPtr.Zero);
+            await rec.WaitAsync(nameof(rec.OnI420AVideoFrameReady));
 
             await sdk.SendHidCommandAsync(new byte[] { 1, 2, 3 });
             Assert.Equal(1, Rooms[_sno].HidCommands);

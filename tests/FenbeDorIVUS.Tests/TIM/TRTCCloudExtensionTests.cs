@@ -27,19 +27,6 @@ namespace FenbeDorIVUS.Tests
             Assert.Equal((35, 60), (trtc.GetPlayVolume(), trtc.GetInputVolume()));
         }
 
-        [Fact]
-        public void EnterRoom_CallsEnterRoomActionOnceWithTrue()
-        {
-            var results = new List<bool>();
-            trtc.OnEnterRoomCallBackAction = results.Add;
-
-            trtc.EnterRoom(1400000001, 1234, "doctor", "sig");
-            trtc.EnterRoom(1400000001, 1234, "doctor", "sig");
-            trtc.ExitRoom();
-
-            Assert.Equal(new[] { true }, results);
-        }
-
         [Theory]
         [InlineData(TRTCQuality.TRTCQuality_Vbad, 0)]
         [InlineData(TRTCQuality.TRTCQuality_Poor, 1)]

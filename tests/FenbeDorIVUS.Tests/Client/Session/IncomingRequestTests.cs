@@ -22,7 +22,7 @@ namespace FenbeDorIVUS.Tests.Client.Session
         [InlineData(null, CallStatus.UNKNOWN)] // closed unanswered: the branch a miss after 50 s takes too
         public async Task Invitation_asks_the_doctor_and_answers_the_caller(bool? accept, CallStatus reply)
         {
-            LogInTheOtherEnd(Caller);
+            LogInToTim(Caller);
             Get<CacheAccessor>().AllFriends.Add(new UserProfileInfoEntity { Idenitifer = Caller, NickName = "李医生" });
             Windows.OnDialog = m =>
             {

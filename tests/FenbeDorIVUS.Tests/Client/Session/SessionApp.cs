@@ -5,9 +5,10 @@ using Xunit;
 namespace FenbeDorIVUS.Tests.Client.Session
 {
     /// <summary>
-    /// The client with its TIM worker. The in-process IM cloud holds one login, so the other end of the call (device or
-    /// caller) is the one logged in, and what the doctor's side sends it lands in Received; what that end sends the
-    /// doctor is handed to the worker as the shell's IM receive callback hands it (OnTIMRecvNewMsg -> AddMessage).
+    /// The client with its TIM worker. The in-process IM cloud holds one login: where the other end of the call (device or
+    /// caller) is the one logged in, what the doctor's side sends it lands in Received, and what that end sends the
+    /// doctor is handed to the worker as the shell's IM receive callback hands it (OnTIMRecvNewMsg -> AddMessage). Where
+    /// the doctor is logged in, the device is the IM stand-in's device side.
     /// </summary>
     public abstract class SessionApp : ClientApp, ITIMsgCallback, IDisposable
     {
@@ -16,7 +17,7 @@ namespace FenbeDorIVUS.Tests.Client.Session
 
         public List<CustomConsultationInfo> Received { get; } = new();
 
-        protected void LogInTheOtherEnd(string identifier)
+        protected void LogInToTim(string identifier)
         {
             var sdk = TImSdkService.GetInstance;
             sdk.tIMsgCallback = this;

@@ -10,10 +10,39 @@ namespace FenbeDorIVUS.Tests.Client.Session
     /// </summary>
     public class SessionTests : SessionApp
     {
+        /// <summary>As RemoteControlHandle and EnterRoomCallBackEvent do: the owner enters, invites from the entered handler, hears the device.</summary>
+        [Fact]
+        public async Task Owner_enters_the_room_invites_the_device_from_the_entered_answer_and_hears_it_enter()
+        {
+            LogInToTim("doctor_1");
+            var worker = Get<TimMessageWorkerThread>();
+            var trtc = TRTCCloudExtension.Instance;
+            var (returned, enteredAfterReturn) = (false, (bool?)null);
+            var entered = new TaskCompletionSource<string>();
+            trtc.OnUserEnterRoomAction = id => entered.TrySetResult(id);
+            trtc.OnEnterRoomCallBackAction = async ok =>
+            {
+                enteredAfterReturn = ok && returned;
+                await worker.ConCreateBySelf(125, new[] { "device_101" });
+            };
+            try
+            {
+                trtc.EnterRoom(1400000001, 125, "doctor_1", "sig");
+                returned = true;
+                Assert.Equal("device_101", await entered.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+                Assert.True(enteredAfterReturn);
+            }
+            finally
+            {
+                trtc.ExitRoom();
+                trtc.OnUserEnterRoomAction = null;
+            }
+        }
+
         [Fact]
         public async Task Session_invites_the_device_by_TIM_and_cancels_once_on_hang_up()
         {
-            LogInTheOtherEnd("device_101");
+            LogInToTim("device_101");
             var worker = Get<TimMessageWorkerThread>();
 
             await worker.ConCreateBySelf(123, new[] { "device_101" });

@@ -61,15 +61,22 @@ namespace FenbeDorIVUS.Tests.Client.Shell
         }
 
         [Fact]
-        public async Task Kicked_offline_toasts_and_shows_login()
+        public async Task A_newer_login_elsewhere_kicks_the_shell_to_login_with_its_toast()
         {
             var toasts = new ToastRecorder(Get<IEventAggregator>());
+            var user = await SignInAsync();
+            var shell = Get<ShellViewModel>();
+            await ScreenExtensions.TryActivateAsync(shell);
+            Get<IEventAggregator>().Unsubscribe(shell); // its toasts are WPF windows: the recorder reads them
 
-            ((ITIMKickedOfflineCallabck)Get<ShellViewModel>()).OnTIMKickedOfflineNotifyEvent();
+            ImSdkApi.Login(user.TimIdentifier, "", null); // 同一账号在另一地点登录
 
             await Until(() => Windows.Last<LoginViewModel>() != null);
             var toast = Assert.Single(toasts.Toasts);
             Assert.Equal(("该账号已在另一地点登录", MessageIcon.Error), (toast.Message, toast.Icon));
+            // The shell's window closing deactivates it; the process goes on at the login window.
+            await ((IDeactivate)shell).DeactivateAsync(true);
+            Assert.False(shell.IsActive);
         }
     }
 }
