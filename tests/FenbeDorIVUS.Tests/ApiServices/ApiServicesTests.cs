@@ -43,101 +43,28 @@ namespace FenbeDorIVUS.Tests.ApiServices
         string SentSms => _server.Services.GetRequiredService<ApiStore>().SmsCodes[Phone];
         Task<ApiResult<bool>> Login(string password = "123456") => Get<IUserRepository>().Login(Phone, ApiStore.Sign(password).ToLowerInvariant());
 
+        // The client's tests reach the other repository calls; these three no client job reaches on Linux.
         [Fact]
-        public async Task Login_SelfInfo_Sign_Upload_Modify()
+        public async Task ForgetPassword_resets_it_with_the_sent_code()
         {
             var users = Get<IUserRepository>();
-            Assert.Equal("100401", (await users.GetSelfInfo()).StatusCode);
-            var wrong = await Login("bad");
-            Assert.False(wrong.Data);
-            Assert.Equal("密码错误", wrong.StatusMessage);
-            Assert.True((await Login()).Data);
-
-            var self = (await users.GetSelfInfo()).Data;
-            Assert.Equal(("doctor_1", Phone), (self.TimIdentifier, self.Mobile));
-            var sign = await users.GetUserSignAsync(self.TimIdentifier, 1400);
-            Assert.True(sign.IsSuccess);
-            Assert.Equal(1400, sign.Data.SdkAppId);
-            Assert.False((await users.GetUserSignAsync("device_101", 1400)).IsSuccess);
-
-            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
-            await File.WriteAllBytesAsync(file, [1, 2, 3]);
-            var url = (await users.UploadFile(UploadModeEnum.Image, file)).Data.Url;
-            File.Delete(file);
-            Assert.Equal(new byte[] { 1, 2, 3 }, await new HttpClient().GetByteArrayAsync(url));
-            var modified = await users.ModifyUserInfo(self.UserId, "李医生", self.UserType, self.DeptId, self.Remark, url);
-            Assert.Equal("李医生", modified.Data.NickName);
-            Assert.Equal(url, (await users.GetSelfInfo()).Data.Avatar);
-        }
-
-        [Fact]
-        public async Task Sms_Login_And_ForgetPassword()
-        {
-            var users = Get<IUserRepository>();
-            Assert.Equal("该手机号未注册", (await users.SendSmsCode("13900000000")).StatusMessage);
             Assert.True((await users.SendSmsCode(Phone)).Data);
-            Assert.False((await users.LoginBySms(Phone, "000000x")).Data);
-            var code = SentSms;
-            Assert.True((await users.LoginBySms(Phone, code)).Data);
-            Assert.False((await users.LoginBySms(Phone, code)).Data); // 验证码只能用一次
-
-            await users.SendSmsCode(Phone);
             Assert.True((await users.ForgetPassword(Phone, SentSms, ApiStore.Sign("654321"))).IsSuccess);
             Assert.False((await Login()).Data);
             Assert.True((await Login("654321")).Data);
         }
 
-        [Theory]
-        [InlineData("100001", "1111", true, true, true)]
-        [InlineData("100003", "3333", true, false, true)]
-        [InlineData("100002", "0000", true, true, false)]
-        [InlineData("999999", "1111", false, false, false)]
-        public async Task Devices_Code_Authorisation_Verification(string code, string verifyCode, bool known, bool authed, bool verified)
+        [Fact]
+        public async Task A_verified_device_is_fetched_and_its_room_joined()
         {
             await Login();
             var devices = Get<IDeviceRepository>();
-            var list = (await devices.GetAuthedDevices(1)).Data.Devices;
-            Assert.Equal(["100001", "100002"], list.Select(d => d.Code));
-            Assert.Equal("device_101", list[0].User.TimIdentifier);
+            var pwd = await devices.CheckDevicePwd("100003", "3333");
+            Assert.Equal("100003", (await devices.GetDeviceInfo(pwd.Data.DeviceId)).Data.Code);
 
-            Assert.Equal(known, (await devices.CheckDeviceCode(code)).IsSuccess);
-            Assert.Equal(authed, (await devices.CheckDeviceAuthed(code)).IsSuccess);
-            var pwd = await devices.CheckDevicePwd(code, verifyCode);
-            Assert.Equal(verified, pwd.IsSuccess);
-            if (verified)
-                Assert.Equal(code, (await devices.GetDeviceInfo(pwd.Data.DeviceId)).Data.Code);
-        }
-
-        [Fact]
-        public async Task Rooms_And_Records()
-        {
-            await Login();
             var conduit = Get<IConduitRepository>();
-            Assert.False((await conduit.CreateRoomAsync(1, 12, 5, 101)).IsSuccess);
-            var first = (await conduit.CreateRoomAsync(1, 11, 5, 101)).Data.MeetupId.Value;
-            Assert.Equal(first, (await conduit.JoinRoomAsync(5)).Data.MeetupId);
-            Assert.True((await conduit.DestoryRoomAsync(first)).IsSuccess);
-            Assert.False((await conduit.DestoryRoomAsync(first)).IsSuccess);
-            Assert.False((await conduit.JoinRoomAsync(5)).IsSuccess);
-
-            var second = (await conduit.CreateRoomAsync(1, 13, 6, 103)).Data.MeetupId.Value;
-            Assert.True((await conduit.CloseErrorMeet(second, 75)).IsSuccess);
-            var records = (await conduit.GetConRecordAsync(0, 100)).Data.Items;
-            Assert.Equal([(second, 75, "IVUS-3"), (first, 0, "IVUS-1")], records.Select(r => (r.MeetupId, r.TotalTime, r.DeviceName)));
-        }
-
-        [Theory]
-        [InlineData(0, UpdateStatusEnum.MustUpdate)]
-        [InlineData(1, UpdateStatusEnum.CanUpdate)]
-        [InlineData(2, UpdateStatusEnum.LastVersion)]
-        public async Task Version_Check_And_Licence_Refused(int code, UpdateStatusEnum status)
-        {
-            var versions = Get<IVersionRepository>();
-            var info = await versions.CheckUpdate("key", code, PlatformEnum.PC);
-            Assert.Equal((status, "1.0.2"), (info.Data.Status, info.Data.Name));
-            var auth = await versions.CheckAppAuth("1.0.0", "FenbeDor", "IVUS", "1");
-            Assert.True(auth.IsSuccess);
-            Assert.False(auth.Data.AppAuth);
+            var meetup = (await conduit.CreateRoomAsync(1, 13, 5, pwd.Data.DeviceId)).Data.MeetupId;
+            Assert.Equal(meetup, (await conduit.JoinRoomAsync(5)).Data.MeetupId);
         }
 
         [Fact]

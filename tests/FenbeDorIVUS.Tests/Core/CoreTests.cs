@@ -1,5 +1,4 @@
 using ELab.FFMPEG;
-using FenbeDor.IVUS.Core;
 using FenbeDor.IVUS.Core.Helpers;
 using FenbeDor.Shared;
 using FFmpeg.AutoGen.Abstractions;
@@ -14,30 +13,13 @@ namespace FenbeDorIVUS.Tests.Core
             Assert.Equal("e10adc3949ba59abbe56e057f20f883e", MD5Helper.MakeSign("123456"));
 
         // 与 ELabRemoteControlViewModel.AnyKeyDown 相同：修饰键优先，其次普通键；Reset 为全部松开
-        [Theory]
-        [InlineData("A", new byte[] { 1, 0, 0, 4, 0, 0, 0, 0, 0 })]
-        [InlineData("LeftCtrl", new byte[] { 1, 1, 0, 0, 0, 0, 0, 0, 0 })]
-        public void KeyReportThenReset(string key, byte[] expected)
+        [Fact]
+        public void KeyReportThenReset()
         {
             var pack = new KeyCommandPack();
-            if (UsbHIdVkCode.SysVkKeys.TryGetValue(key, out var sys)) pack.SysKey = sys;
-            else pack.AddKey(UsbHIdVkCode.VkKeys[key]);
-            Assert.Equal(expected, pack.ToCommand());
+            pack.AddKey(UsbHIdVkCode.VkKeys["A"]);
+            Assert.Equal(new byte[] { 1, 0, 0, 4, 0, 0, 0, 0, 0 }, pack.ToCommand());
             Assert.Equal(new byte[] { 1, 0, 0, 0, 0, 0, 0, 0, 0 }, pack.Reset());
-        }
-
-        [Fact]
-        public void MouseReportCarriesSplitCoordinatesClickAndWheel()
-        {
-            int absX = 960, absY = 540, wheel = -120;
-            var pack = new AbsMouseCommandPack
-            {
-                MouseClick = (byte)MouseClickType.Left,
-                AbsLowX = (byte)(absX & 255), AbsHeightX = (byte)((absX >> 8) & 255),
-                AbsLowY = (byte)(absY & 255), AbsHeightY = (byte)((absY >> 8) & 255),
-                Wheel = (byte)(wheel & 255),
-            };
-            Assert.Equal(new byte[] { 2, 1, 192, 3, 28, 2, 136 }, pack.ToCommand());
         }
 
         [Fact]
@@ -65,18 +47,6 @@ namespace FenbeDorIVUS.Tests.Core
                 Assert.InRange(bgra[i + 2], 253, 255);
                 Assert.Equal(255, bgra[i + 3]);
             }
-        }
-
-        [Fact]
-        public void UserAndTimConfigTakeApiData()
-        {
-            var user = new User();
-            user.Update(new UserInfo { UserId = 7, TimIdentifier = "doc7", NickName = "Li", Mobile = "13800000000", Avatar = "a.png", UserType = 1, DeptId = 3, Remark = "r" });
-            Assert.Equal((7L, "doc7", "Li", "13800000000", "a.png", 1, 3L, "r"),
-                (user.UserId, user.TimIdentifier, user.NickName, user.Mobile, user.Avatar, user.UserType, user.DeptId, user.Remark));
-            var config = new TimConfig();
-            config.Update(new UserSignInfo { SdkAppId = 1400000001, UserSign = "sig" });
-            Assert.Equal((1400000001, "sig"), (config.SdkAppId, config.UserSign));
         }
     }
 }

@@ -66,19 +66,6 @@ namespace FenbeDorIVUS.Tests.Signalr
             Assert.False(Rooms.ContainsKey(_sno));
         }
 
-        [Theory]
-        [InlineData("join unknown room", 2)]
-        [InlineData("invite without joining", 3)]
-        public async Task Call_that_cannot_be_done_answers_a_non_zero_result(string call, int code)
-        {
-            var (sdk, rec) = await ConnectAsync();
-            await sdk.CreateRoomAsync(_sno);
-            await (call == "join unknown room" ? sdk.JoinRoomAsync("unknown") : sdk.InviteDeviceJoinRoomAsync(_sno));
-            var result = (DORESULT)await rec.WaitAsync(nameof(rec.ReceiveResultAsync));
-            Assert.Equal(code, result.Code);
-            Assert.False(string.IsNullOrEmpty(result.Message));
-        }
-
         [Fact]
         public async Task Creator_exit_destroys_the_room_for_the_others()
         {

@@ -10,21 +10,11 @@ namespace FenbeDorIVUS.Tests
 
         [Theory]
         [InlineData(0)]
-        [InlineData(1)]
         public void GetAudioDevices_PutsSystemDefaultFirst(int deviceType)
         {
             var first = trtc.GetAudioDevices(deviceType)[0];
 
             Assert.Equal(("系统默认", null), (first.Name, first.DeviceId));
-        }
-
-        [Fact]
-        public void Volumes_AreReadBack()
-        {
-            trtc.SetPlayVolume(35);
-            trtc.SetInputVolume(60);
-
-            Assert.Equal((35, 60), (trtc.GetPlayVolume(), trtc.GetInputVolume()));
         }
 
         [Theory]

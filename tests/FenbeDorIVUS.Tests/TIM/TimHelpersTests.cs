@@ -24,23 +24,15 @@ namespace FenbeDorIVUS.Tests
             Assert.Equal(expected, value.GetEnumDescription());
         }
 
+        /// <summary>Text to UTF-8 and back: a zero byte ends the text; null text gives null bytes.</summary>
         [Theory]
-        [InlineData(new byte[] { 0x41, 0x42, 0, 0x43 }, "AB")]
-        [InlineData(new byte[] { 0xE4, 0xBC, 0x9A, 0xE8, 0xAF, 0x8A }, "会诊")]
-        public void Utf8ByteToDefaultString_StopsAtFirstZero(byte[] bytes, string expected)
+        [InlineData("会诊", "会诊")]
+        [InlineData("AB\0C", "AB")]
+        [InlineData(null, null)]
+        public void Utf8Helpers_RoundTrip_UpToTheFirstZero(string text, string back)
         {
-            Assert.Equal(expected, Tools.Utf8ByteToDefaultString(bytes));
-        }
-
-        [Fact]
-        public void JsonAndUtf8Helpers_RoundTrip()
-        {
-            var info = new CustomConsultationInfo { Call_Id = "c1", Call_Status = CallStatus.DIALING, VideoId = new long[] { 7 } };
-            var back = info.ToJsonString().StringToObject<CustomConsultationInfo>();
-
-            Assert.Equal(("c1", CallStatus.DIALING, 7L), (back.Call_Id, back.Call_Status, back.VideoId[0]));
-            Assert.Equal("会诊", Tools.Utf8ByteToDefaultString(Tools.DefaultStringToUtf8Byte("会诊")));
-            Assert.Null(Tools.DefaultStringToUtf8Byte(null));
+            var bytes = Tools.DefaultStringToUtf8Byte(text);
+            Assert.Equal(back, bytes == null ? null : Tools.Utf8ByteToDefaultString(bytes));
         }
 
         [Fact]

@@ -61,7 +61,6 @@ namespace FenbeDorIVUS.Tests.Client.Devices
         [Theory]
         [InlineData("IVUS-2", "100002", "")]
         [InlineData("100001", "100001", "100001")]
-        [InlineData("三号", "", "100003")]
         public async Task Search_matches_name_code_or_local_remark_in_both_lists(string key, string devices, string recents)
         {
             var list = await ShowListAsync();

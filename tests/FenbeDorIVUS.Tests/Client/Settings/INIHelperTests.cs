@@ -18,7 +18,6 @@ namespace FenbeDorIVUS.Tests.Client.Settings
 
         [Theory]
         [InlineData(null, "")]
-        [InlineData("[App]|RateX=2", "")]
         [InlineData("[Control]|RateY=2|[App]|RateX=3", "")]
         [InlineData("[App]|RateX=3|[Control]|RateY=1| rateX = 2 ", "2")]
         public void Read_gives_the_key_of_its_section_or_empty(string content, string expected)

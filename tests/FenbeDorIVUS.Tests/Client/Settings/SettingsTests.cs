@@ -133,6 +133,7 @@ namespace FenbeDorIVUS.Tests.Client.Settings
             about.CheckVersion();
             await ClientApp.Until(() => about.HasChecked);
             Assert.Equal("此版本已是最新版本", about.NewVersion);
+            Assert.Empty(Windows.Shown);
         }
     }
 }

@@ -6,16 +6,12 @@ using Xunit;
 
 namespace FenbeDorIVUS.Tests.Client.Shell
 {
-    /// <summary>Job 14: the update check at start (the version service answers by the code sent; newest code 2).</summary>
+    /// <summary>
+    /// Job 14: the update check at start (the version service answers by the code sent; newest code 2). The latest
+    /// version is the About page's check in SettingsTests.
+    /// </summary>
     public class UpdateCheckTests : ClientApp
     {
-        [Fact]
-        public async Task At_start_this_version_is_the_latest()
-        {
-            Assert.Equal((true, "此版本已是最新版本"), await Get<UpdateChecker>().CheckUpdata());
-            Assert.Empty(Windows.Shown);
-        }
-
         [Theory]
         [InlineData(2, UpdateStatusEnum.LastVersion)]
         [InlineData(1, UpdateStatusEnum.CanUpdate)]
