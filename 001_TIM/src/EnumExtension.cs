@@ -11,8 +11,9 @@ namespace TIM
         {
             var str = enumValue.ToString();
             // GetField returns null for values that match no named member, such as combined or
-            // out-of-range values.
+            // out-of-range values: their text is returned as it is.
             var field = enumValue.GetType().GetField(str);
+            if (field == null) return str;
             var objs = field.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), false); //获取描述属性
             if (objs.Length == 0)  //当描述属性没有时，直接返回名称
                 return str;
@@ -22,12 +23,13 @@ namespace TIM
         }
 
         /// <summary>
-        /// Generic form for any T; it relies on T's ToString naming a field of its type.
+        /// Generic form for any T; a value whose ToString names no field of its type gives that text.
         /// </summary>
         public static string GetEnumDescription<T>(this T enumValue)
         {
             string str = enumValue.ToString();
             System.Reflection.FieldInfo field = enumValue.GetType().GetField(str);
+            if (field == null) return str;
             object[] objs = field.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), false); //获取描述属性
             if (objs.Length == 0)  //当描述属性没有时，直接返回名称
                 return str;

@@ -13,7 +13,7 @@ namespace TIM
         public static string GetUTF8String(this string str)
         {
             //支持中文
-            byte[] b = System.Text.Encoding.Default.GetBytes(str);//GetBytes()是为了满足字符的不同国别编写方式，相当于一个缓冲
+            byte[] b = Encoding.UTF8.GetBytes(str);//GetBytes()是为了满足字符的不同国别编写方式，相当于一个缓冲
             return Encoding.UTF8.GetString(b);
         }
 

@@ -156,9 +156,12 @@ namespace TIM
         public string GetCurrentAudioDevice(int deviceType, out string id)
         {
             // The same id is both returned and written to the out parameter.
-            id = deviceType == 0
-                ? mTRTCCloud.getCurrentSpeakerDevice().getDevicePID()
-                : mTRTCCloud.getCurrentMicDevice().getDevicePID();
+            var device = deviceType == 0
+                ? mTRTCCloud.getCurrentSpeakerDevice()
+                : mTRTCCloud.getCurrentMicDevice();
+            id = device.getDevicePID();
+            // The SDK device info is released once the id is copied out, as in GetAudioDevices.
+            device.release();
             return id;
         }
 

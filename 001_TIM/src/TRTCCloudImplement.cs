@@ -672,15 +672,15 @@ namespace TIM
         #endregion IDisposable Support
 
         /// <summary>
-        /// Order matters: parameters are cleared and the shared instance destroyed before the
-        /// callback is removed.
+        /// Order matters: parameters are cleared and the callback removed before the shared
+        /// instance is destroyed.
         /// </summary>
         public void Destroy()
         {
             Dispose();
+            mTRTCCloud.removeCallback(this);
             //必须调用destroyTRTCShareInstance方法
             ITRTCCloud.destroyTRTCShareInstance();
-            mTRTCCloud.removeCallback(this);
         }
     }
 }

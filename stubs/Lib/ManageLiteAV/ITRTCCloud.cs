@@ -4,10 +4,11 @@ using System;
 
 namespace ManageLiteAV
 {
-    /// <summary>设备信息</summary>
+    /// <summary>设备信息，用完调用 release</summary>
     public interface ITRTCDeviceInfo
     {
         string getDevicePID();
+        void release();
     }
 
     /// <summary>设备列表，用完调用 release</summary>

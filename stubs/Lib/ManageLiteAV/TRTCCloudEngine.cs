@@ -123,9 +123,10 @@ namespace ManageLiteAV
 
         private sealed class DeviceInfo : ITRTCDeviceInfo
         {
-            private readonly string id;
+            private string id;
             public DeviceInfo(string id) => this.id = id;
             public string getDevicePID() => id;
+            public void release() => id = null;
         }
 
         private sealed class DeviceCollection : ITRTCDeviceCollection
