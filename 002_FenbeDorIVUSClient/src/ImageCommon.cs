@@ -250,9 +250,9 @@ namespace FenbeDor.IVUS.Client
         public static void MakeThumbnail(string originalPath, string thumbnailPath, int width = 45, int height = 45, string mode = "HW", string imageType = "png")
         {
             // Image.FromFile keeps the source file locked until the image is disposed, which the
-            // inner overload does. This overload always stretches and writes PNG.
+            // inner overload does. Mode and format are passed on to it.
             System.Drawing.Image originalImage = System.Drawing.Image.FromFile(originalPath);
-            MakeThumbnail(originalImage, thumbnailPath, width, height, "HW", "png");
+            MakeThumbnail(originalImage, thumbnailPath, width, height, mode, imageType);
         }
         /// <summary>
         /// 生成缩略图[重载方法]
@@ -268,7 +268,7 @@ namespace FenbeDor.IVUS.Client
             // The stream must stay open until the inner call returns. It is not closed here, so
             // the caller still owns it.
             System.Drawing.Image originalImage = System.Drawing.Image.FromStream(stream);
-            MakeThumbnail(originalImage, thumbnailPath, width, height, "HW", "png");
+            MakeThumbnail(originalImage, thumbnailPath, width, height, mode, imageType);
         }
 
         /// <summary>
@@ -279,11 +279,10 @@ namespace FenbeDor.IVUS.Client
         /// <returns></returns>
         public static bool DownLoadImage(string avatarUrl, string fileName)
         {
-            // "avatar.png" gives "avatar_large.png". A name with no dot makes ss[1] throw before
-            // the try is entered.
-            string[] ss = fileName.Split('.');
+            // "avatar.png" gives "avatar_large.png"; only the extension of the file name is split
+            // off, so dots in the folder or earlier in the name are kept.
             //获取大头像存放地址
-            var tempString = ss[0] + "_large." + ss[1];
+            var tempString = Path.ChangeExtension(fileName, null) + "_large" + Path.GetExtension(fileName);
             try
             {
                 using (WebClient webClient = new WebClient())
@@ -416,12 +415,13 @@ namespace FenbeDor.IVUS.Client
                             EncoderParameter encoderParam = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, quality);
                             encoderParams.Param[0] = encoderParam;
 
-                            newImage.Save(comparedPath); //压缩图片比较
+                            newImage.Save(comparedPath, GetEncoder(ImageFormat.Jpeg), encoderParams); //压缩图片比较
                         }
                         catch
                         {
                             image?.Dispose();
                             newImage?.Dispose();
+                            return false;
                         }
                     }
                     finally
@@ -429,8 +429,7 @@ namespace FenbeDor.IVUS.Client
                         image?.Dispose();
                         newImage?.Dispose();
                     }
-                    // True also when drawing or saving threw, because the inner catch handles it;
-                    // false only when decoding or creating the bitmap fails.
+                    // False when decoding, creating the bitmap, drawing or saving fails.
                     return true;
                 }
             }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Media.Animation;
@@ -13,6 +14,9 @@ namespace FenbeDor.IVUS.Client;
 /// </summary>
 internal static class AnimationCreator
 {
+    [DllImport("gdi32.dll")]
+    private static extern bool DeleteObject(IntPtr hObject);
+
     public static void CreateAnimation(ScreenCapture sc, int frames, int wait, string filename)
     {
         var encoder = new GifBitmapEncoder();
@@ -23,7 +27,10 @@ internal static class AnimationCreator
             using (var bmp = sc.GetBitmapOfScreen())
             {
                 var sizeOptions = BitmapSizeOptions.FromEmptyOptions();
-                var bitmapFrame = BitmapFrame.Create(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bmp.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, sizeOptions));
+                var hBitmap = bmp.GetHbitmap();
+                var bitmapFrame = BitmapFrame.Create(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, sizeOptions));
+                // The GDI handle from GetHbitmap is not freed by the GC, so it is deleted once copied.
+                DeleteObject(hBitmap);
                 encoder.Frames.Add(bitmapFrame);
             }
 
@@ -71,9 +78,8 @@ internal static class PictureCreator
                 throw new ArgumentException("Unknown format format");
         }
 
-        // OpenOrCreate does not truncate, so an existing larger file keeps its old trailing bytes
-        // after the new image.
-        using (var fileStream = new FileStream(filename, FileMode.OpenOrCreate))
+        // Create truncates an existing file, so no old trailing bytes remain after the new image.
+        using (var fileStream = new FileStream(filename, FileMode.Create))
         {
             encoder.Frames.Add(BitmapFrame.Create(bitmap));
             encoder.Save(fileStream);
