@@ -240,7 +240,7 @@ public class ELabRemoteControlViewModel : Screen, IETouchVideoFrameCallback, ITr
 
             var mouseMove = DispatcherObservableExtension.ObserveOnDispatcher(
                     Observable.FromEventPattern<MouseEventArgs>(videoCaptureBox, "MouseMove")
-                        .Select(e => e.EventArgs.Source as UIElement)
+                        .Select(e => e.Sender as UIElement)
                         .Sample(TimeSpan.FromMilliseconds(_hidOptions.TimeInterval)),
                     DispatcherPriority.Background)
                 .Subscribe(MouseMoveEvent);

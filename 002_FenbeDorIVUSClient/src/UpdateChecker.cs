@@ -79,6 +79,7 @@ namespace FenbeDor.IVUS.Client
                 Process.Start(new ProcessStartInfo()
                 {
                     FileName = updaterPath,
+                    UseShellExecute = true,
                     Verb = "runas",
                     ArgumentList =
                     {

@@ -75,11 +75,15 @@ namespace FenbeDor.IVUS.Client.Behaviours
             }
         }
         /// <summary>
-        /// Empty on purpose: the work happens in the property callbacks, so values set before the
-        /// behaviour attaches see a null AssociatedObject and remove nothing.
+        /// Values set before the behaviour attaches see a null AssociatedObject in the property
+        /// callbacks, so the removal is applied here once the Grid is known.
         /// </summary>
         protected override void OnAttached()
         {
+            if (Revision == RevisionEnum.Henan && AssociatedObject is Grid grid && grid.Children.Contains(Target))
+            {
+                grid.Children.Remove(Target);
+            }
         }
 
         protected override void OnDetaching()

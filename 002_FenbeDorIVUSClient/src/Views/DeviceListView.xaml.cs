@@ -21,6 +21,8 @@ namespace FenbeDor.IVUS.Client.Views
         /// </summary>
         private void ListBox_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
+            // 原事件标记为已处理，列表自身不再滚动，只由转发的事件滚动父级
+            e.Handled = true;
             var eventArg = sender as Control;
             // A new event carries the same device, timestamp and wheel delta as the original.
             MouseWheelEventArgs mouseEventArg = new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta);

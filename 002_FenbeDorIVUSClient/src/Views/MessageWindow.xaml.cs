@@ -13,7 +13,7 @@ namespace FenbeDor.IVUS.Client.Views
     {
         /// <summary>
         /// The Lazy is read right away, so one window is built when the type initialises. After it
-        /// is hidden or shut, Show creates a new one.
+        /// is closed or shut, Show creates a new one.
         /// </summary>
         private static MessageWindow Instance = new Lazy<MessageWindow>(() =>
         {
@@ -80,6 +80,7 @@ namespace FenbeDor.IVUS.Client.Views
         {
             if (Instance != null)
             {
+                Instance.timerClose.Stop();
                 Instance.Close();
                 Instance = null;
             }
@@ -91,14 +92,13 @@ namespace FenbeDor.IVUS.Client.Views
         }
 
         /// <summary>
-        /// Hides and drops the shared instance instead of closing it, so the next Show builds a
-        /// fresh window.
+        /// Closes and drops the shared instance, so the next Show builds a fresh window.
         /// </summary>
         private void HideSelf()
         {
             Instance.TbxMessage.Text = string.Empty;
             timerClose.Stop();
-            Instance.Hide();
+            Instance.Close();
             Instance = null;
         }
     }

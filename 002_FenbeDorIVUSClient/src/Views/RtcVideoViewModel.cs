@@ -70,8 +70,8 @@ namespace FenbeDor.IVUS.Client.Views
         }
 
         /// <summary>
-        /// Converter, frame and bitmap are sized from the first frame only. Later frames are
-        /// assumed to keep the same width and height.
+        /// Converter, frame and bitmap are sized from the first frame; when a later frame changes
+        /// size, OnRenderI420AVideoFrame drops them and calls this again to rebuild them.
         /// </summary>
         public void OnRenderFirstVideoFrame(I420AVideoFrame videoFrame)
         {
@@ -113,6 +113,14 @@ namespace FenbeDor.IVUS.Client.Views
         {
             int videoWidth = (int)videoFrame.width;
             int videoHeight = (int)videoFrame.height;
+            // 分辨率变化时按新尺寸重建转换器和位图
+            if (videoWidth != aVFrame.width || videoHeight != aVFrame.height)
+            {
+                _vfc?.Dispose();
+                _vfc = null;
+                _writeableBitmap = null;
+                OnRenderFirstVideoFrame(videoFrame);
+            }
             aVFrame.linesize[0] = videoFrame.strideY;
             aVFrame.linesize[1] = videoFrame.strideU;
             aVFrame.linesize[2] = videoFrame.strideV;
