@@ -132,8 +132,8 @@ namespace FenbeDor.IVUS.Client
             {
                 try
                 {
-                    Serilog.Log.Information("Starting WPF host.");
                     CreateLogger();
+                    Serilog.Log.Information("Starting WPF host.");
                     _abpApplication = await AbpApplicationFactory.CreateAsync<FenbeDorIVUSClientModule>(options =>
                     {
                         options.UseAutofac();
@@ -168,10 +168,10 @@ namespace FenbeDor.IVUS.Client
             }
         }
 
-        protected async override void OnExit(object sender, EventArgs e)
+        protected override void OnExit(object sender, EventArgs e)
         {
             if (_abpApplication is not null)
-                await _abpApplication.ShutdownAsync();
+                _abpApplication.Shutdown();
             Log.CloseAndFlush();
         }
 

@@ -5,12 +5,12 @@ namespace FenbeDor.IVUS.Client
     public class DateTimeCore
     {
         /// <summary>
-        /// Counts whole seconds from 1970-01-01 using the local clock reading, and Convert.ToInt32
+        /// Counts whole seconds from 1970-01-01 UTC using the UTC clock reading, and Convert.ToInt32
         /// rounds to the nearest second.
         /// </summary>
         public static int GetTimeStamp()
         {
-            TimeSpan ts = DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0);
+            TimeSpan ts = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0);
             return Convert.ToInt32(ts.TotalSeconds);
         }
 
@@ -18,9 +18,9 @@ namespace FenbeDor.IVUS.Client
         {
             DateTime dtStart = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
 
-            // Right-pads the digits to 17 places so they read as 100 ns ticks: a 10-digit seconds
-            // value 1700000000 becomes 17000000000000000, which is seconds times 10^7.
-            long lTime = long.Parse(timeStamp.ToString().PadRight(17, '0'));
+            // Seconds (up to 10 digits) are taken times 10^7 as 100 ns ticks; a longer value is
+            // right-padded to 17 places, so 13-digit milliseconds read as ticks too.
+            long lTime = timeStamp < 10000000000 ? timeStamp * TimeSpan.TicksPerSecond : long.Parse(timeStamp.ToString().PadRight(17, '0'));
 
             TimeSpan toNow = new TimeSpan(lTime);
 

@@ -87,10 +87,14 @@ public class TimMessageWorkerThread : ISingletonDependency
                 // replayed only once.
                 firstLoadTimer.Stop();
                 firstLoadTimer.Dispose();
-                ProsesOffLineConMessage();
                 // Cleared only after the buffered batch is handled, so live handling starts after
-                // the replay.
-                _isFirstLoad = false;
+                // the replay; both under the buffer's lock, so no message is added to the list
+                // during or after the replay.
+                lock (mLocker)
+                {
+                    ProsesOffLineConMessage();
+                    _isFirstLoad = false;
+                }
             };
             firstLoadTimer.Start();
         }).ConfigureAwait(false);
@@ -167,10 +171,13 @@ public class TimMessageWorkerThread : ISingletonDependency
         // Own messages are skipped.
         if (message.Message_Is_From_Self) return; //如果是自己发送的消息 不做处理
 
-        if (_isFirstLoad)
-            AddConMessage(message);
-        else
-            ProcessElemCustomMessage(message, elem as CustomElem);
+        lock (mLocker)
+            if (_isFirstLoad)
+            {
+                AddConMessage(message);
+                return;
+            }
+        ProcessElemCustomMessage(message, elem as CustomElem);
     }
 
     /// <summary>
@@ -245,8 +252,8 @@ public class TimMessageWorkerThread : ISingletonDependency
     {
         Execute.OnUIThreadAsync(async () =>
         {
-            //已经展示了窗体 现在是正忙状态
-            if (_conRequestViewModel != null && _customConsultationInfo == null)
+            //已经展示了窗体或正在会诊 现在是正忙状态
+            if (_conRequestViewModel != null || _customConsultationInfo != null)
             {
                 newCustomInfo.Call_Status = CallStatus.LINE_BUSY;
                 TImSdkService.GetInstance.TIMMsgSendConsultationMsg(message.Message_Conv_Id,

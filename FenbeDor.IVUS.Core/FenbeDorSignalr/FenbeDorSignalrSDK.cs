@@ -71,6 +71,11 @@ namespace FenbeDorSignalr
         /// </summary>
         public void AddSignalrCallBack(IETouchSignalrCloudCallback callback) => _callback = callback;
 
+        /// <summary>
+        /// 只移除仍是当前回调的那个（后打开的画面已替换的不动）
+        /// </summary>
+        public void RemoveSignalrCallBack(IETouchSignalrCloudCallback callback) => Interlocked.CompareExchange(ref _callback, null, callback);
+
         public void AddVideoFrameCallBack(IETouchVideoFrameCallback callback) => _peer.SetVideoFrameCallBack(callback);
 
         public Task CreateRoomAsync(string deviceSno) => _connection.InvokeAsync("CreateRoom", deviceSno);

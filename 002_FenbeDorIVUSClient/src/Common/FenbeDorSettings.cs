@@ -93,8 +93,8 @@ namespace FenbeDor.IVUS.Client.Common
                     if (result== null)
                     {
                         result = new FenbeDorSettings();
-                        // Save serialises Config, which is still null here, so this writes "null"
-                        // rather than the new object.
+                        // Assigned before Save, as above, so Save writes the new object.
+                        _config = result;
                         result.Save();
                     }
                     _config = result;

@@ -314,17 +314,19 @@ public class BasicSettingsViewModel : Screen, ISettingsModule, IHaveIndex
     }
 
     /// <summary>
-    /// CurrentSpeak can be null when the device list is empty or the saved id matched nothing; this
-    /// dereferences it directly.
+    /// CurrentSpeak can be null when the device list is empty or the saved id matched nothing; then
+    /// the list was closed with no choice and nothing is set.
     /// </summary>
     public void SetSpeakDevice()
     {
+        if (CurrentSpeak == null) return;
         TRTCCloudExtension.Instance.SetAudioDevice(0, CurrentSpeak.DeviceId);
         INIHelper.Write(ConfigPath.INI_Section, ConfigPath.INI_Audio_Speak, CurrentSpeak.DeviceId, ConfigPath.INIPath);
     }
 
     public void SetMicDevice()
     {
+        if (CurrtentMic == null) return;
         TRTCCloudExtension.Instance.SetAudioDevice(1, CurrtentMic.DeviceId);
         INIHelper.Write(ConfigPath.INI_Section, ConfigPath.INI_Audio_Mic, CurrtentMic.DeviceId, ConfigPath.INIPath);
     }

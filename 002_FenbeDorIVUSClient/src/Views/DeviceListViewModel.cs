@@ -89,11 +89,11 @@ public class DeviceListViewModel : Screen, IShellModule, IHaveIndex, IHaveIcon
 
         await base.OnActivateAsync(cancellationToken);
         // The search subscription starts only after the data has loaded, so the first value it
-        // emits filters a populated list. The 250 ms throttle runs Search once typing pauses, and
-        // it may run off the UI thread.
+        // emits filters a populated list. The 250 ms throttle runs Search once typing pauses, on
+        // the UI thread, where a refresh clears and refills the lists.
         _filterKeyDisposable = this.WhenValueChanged(t => t.InputSearchKey)
             .Throttle(TimeSpan.FromMilliseconds(250))
-            .Subscribe(Search);
+            .Subscribe(searchStr => Execute.OnUIThread(() => Search(searchStr)));
 
     }
 
@@ -503,7 +503,8 @@ public class DeviceListViewModel : Screen, IShellModule, IHaveIndex, IHaveIcon
         }
         catch (Exception e)
         {
-           
+            await _eventAggregator.PublishOnUIThreadAsync(new ToastMsg(e.Message, MessageIcon.Error));
+            _logger.LogException(e);
         }
      
 

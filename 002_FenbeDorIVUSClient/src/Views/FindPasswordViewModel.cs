@@ -146,7 +146,7 @@ public class FindPasswordViewModel : Screen, ITransientDependency
         }
         else
         {
-            MessageWindow.Show(res.StatusMessage, MessageIcon.Error);
+            MessageWindow.Show(res?.StatusMessage, MessageIcon.Error);
         }
     }
 

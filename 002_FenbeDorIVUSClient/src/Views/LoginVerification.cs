@@ -18,7 +18,7 @@ public static class LoginVerification
         {
             return new LoginVerificationResult(false, "请输入手机号码");
         }
-        if (!Regex.IsMatch(loginUserPhone, "^[1]+[3-9]+\\d{9}"))
+        if (!Regex.IsMatch(loginUserPhone, "^[1]+[3-9]+\\d{9}$"))
         {
             return new LoginVerificationResult(false, "请输入正确的手机号码");
         }

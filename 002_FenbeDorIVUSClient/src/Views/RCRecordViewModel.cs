@@ -105,8 +105,8 @@ public class RCRecordViewModel : Screen, IShellModule, IHaveIndex, IHaveIcon
     }
 
     /// <summary>
-    /// IsLoading stays true for at least about one second because of the two 500 ms delays around
-    /// the load.
+    /// IsLoading stays true while the records load, and for at least about one second because of
+    /// the two 500 ms delays around the load.
     /// </summary>
     protected override async Task OnActivateAsync(CancellationToken cancellationToken)
     {
@@ -114,11 +114,10 @@ public class RCRecordViewModel : Screen, IShellModule, IHaveIndex, IHaveIcon
 
         IsLoading = true;
         await Task.Delay(500);
-        // GetConsultationList is async void, so this await returns once it reaches its first
-        // await, not when the records arrive.
+        // This await returns when the records have arrived or the request has failed.
         await Task.Run(() =>
         {
-            GetConsultationList();
+            return GetConsultationList();
         });
         await Task.Delay(500);
         IsLoading = false;
@@ -136,19 +135,26 @@ public class RCRecordViewModel : Screen, IShellModule, IHaveIndex, IHaveIcon
     }
 
     /// <summary>
-    /// Fetches at most 100 records from offset 0; any status other than "000000" leaves the list
-    /// empty.
+    /// Fetches at most 100 records from offset 0; any status other than "000000", or a failed
+    /// request, leaves the list empty.
     /// </summary>
-    private async void GetConsultationList()
+    private async Task GetConsultationList()
     {
         DataSource.Clear();
-        var res = await _conduitRepository.GetConRecordAsync(0, 100);
-        if (res?.StatusCode == "000000")
+        try
         {
-            if (res?.Data != null)
+            var res = await _conduitRepository.GetConRecordAsync(0, 100);
+            if (res?.StatusCode == "000000")
             {
-                DataSource.AddRange(res.Data.Items);
+                if (res?.Data != null)
+                {
+                    DataSource.AddRange(res.Data.Items);
+                }
             }
+        }
+        catch (Exception)
+        {
+            // 请求失败（网络、超时）：列表留空
         }
     }
 }

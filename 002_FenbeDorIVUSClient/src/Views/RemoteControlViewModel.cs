@@ -207,8 +207,7 @@ namespace FenbeDor.IVUS.Client.Views
 
         protected override void OnViewLoaded(object view)
         {
-            // The SignalR callback is registered here but never removed in this class, so it stays
-            // registered after the view closes.
+            // The SignalR callback is registered here and removed when the screen closes.
             _fenbedorSignalrService.AddSignalrCallBack(this);
             base.OnViewLoaded(view);
             // This selects the 4:3 ratio by name. It stays null if the collection has no such
@@ -256,6 +255,8 @@ namespace FenbeDor.IVUS.Client.Views
             if (RemoteView != null)
                 await RemoteView.DeactivateAsync(close);
             IsRoomOwner = false;
+            if (close)
+                _fenbedorSignalrService.RemoveSignalrCallBack(this);
             await base.OnDeactivateAsync(close, cancellationToken);
         }
 
@@ -286,20 +287,23 @@ namespace FenbeDor.IVUS.Client.Views
         private async Task OnConDialingLineBusy(string t)
         {
             await _eventAggregator.PublishOnUIThreadAsync(new ToastMsg("对方正在被远程操控，设备不支持多人同时远程协助", MessageIcon.Warn));
+            await ConDestoryAsync();
             Status = RCStatus.Hang;
         }
 
         private async Task OnConDialingRefuse(string str)
         {
             await _eventAggregator.PublishOnUIThreadAsync(new ToastMsg("导管室已拒绝!", MessageIcon.Warn));
-            // A refusal ends the invite but the room stays entered; only the status is reset.
+            // A refusal ends the invite, and the room and timers are released as at any other end.
             await _timMessageWorkerThread.ConHangUpBySelf();
+            await ConDestoryAsync();
             Status = RCStatus.Hang;
         }
 
         private async Task OnConDialingTimeout(string str)
         {
             StopWaitAcceptTimer();
+            StopComputeTalkTime();
             Status = RCStatus.Hang;
 
             // A timeout leaves the TRTC room as well as the signalling call, so the camera and
@@ -348,6 +352,9 @@ namespace FenbeDor.IVUS.Client.Views
                     // This call is not awaited, so a hang-up failure is not seen here.
                     _timMessageWorkerThread?.ConHangUpBySelf();
                 }
+                else
+                    // 被动加入的一方只清掉本地会诊状态，之后的邀请不再回复忙
+                    _timMessageWorkerThread?.ConHangUp();
                 StopComputeTalkTime();
                 // This removes the periodic meeting records for the session once the call ends.
                 await _localMeetRecorRepository.Delete(_meetupId);
@@ -657,12 +664,13 @@ namespace FenbeDor.IVUS.Client.Views
                     if (_waitAcceptTimerCount > 61)
                     {
                         // Status is set first, so the Hang check in ConDestoryAsync skips a second
-                        // release.
+                        // release; the timer stops before the hang-up, so later ticks do not repeat it.
                         Status = RCStatus.Hang;
+                        StopWaitAcceptTimer();
 
                         TRTCCloudExtension.Instance.ExitRoom();
                         await _timMessageWorkerThread.ConHangUpBySelf();
-                        StopWaitAcceptTimer();
+                        StopComputeTalkTime();
                         await _eventAggregator.PublishOnUIThreadAsync(new ToastMsg("连接超时！", MessageIcon.Warn));
                     }
                 };

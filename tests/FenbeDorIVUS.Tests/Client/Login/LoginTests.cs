@@ -105,5 +105,27 @@ namespace FenbeDorIVUS.Tests.Client.Login
             Assert.Equal(message != "", vm.IsSendSmsEnable);
             Assert.Null(SentCode);
         }
+
+        [Fact]
+        public void An_empty_settings_file_reads_as_new_settings_and_is_written_again()
+        {
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+            var (path, config) = (typeof(FenbeDorSettings).GetField("_path", flags), typeof(FenbeDorSettings).GetField("_config", flags));
+            var (oldPath, oldConfig) = (path.GetValue(null), config.GetValue(null));
+            var file = Path.GetTempFileName();   // exists, empty
+            path.SetValue(null, file);
+            config.SetValue(null, null);
+            try
+            {
+                Assert.Null(FenbeDorSettings.Config.Account);
+                Assert.StartsWith("{", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(File.ReadAllText(file))));
+            }
+            finally
+            {
+                path.SetValue(null, oldPath);
+                config.SetValue(null, oldConfig);
+                File.Delete(file);
+            }
+        }
     }
 }

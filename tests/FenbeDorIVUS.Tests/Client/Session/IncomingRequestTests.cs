@@ -38,6 +38,9 @@ namespace FenbeDorIVUS.Tests.Client.Session
             {
                 var (who, info) = await joined;
                 Assert.Equal((Caller, 777u, reply), (who, info.Room_Id, info.Call_Status));
+                Receive(Caller, CallStatus.DIALING, serverTime: 3); // 会诊中又来邀请：回复占线，不再弹窗
+                await Until(() => Received.Count >= 1);
+                Assert.Equal(CallStatus.LINE_BUSY, Received[0].Call_Status);
             }
             else
             {

@@ -34,6 +34,10 @@ namespace FenbeDorIVUS.Tests.Client.Settings
             Assert.Equal((meetupId, 4321L, "100001", false), (records.DataSource[0].MeetupId, records.DataSource[0].RoomId, records.DataSource[0].DeviceCode, records.IsLoading));
             await records.DeactivateAsync(false);
             Assert.Empty(records.DataSource);
+
+            await Server.StopAsync();   // the server can't be reached: the list stays empty, loading ends
+            await records.ActivateAsync();
+            Assert.Equal((0, false), (records.DataSource.Count, records.IsLoading));
         }
 
         [Fact]
@@ -102,6 +106,8 @@ namespace FenbeDorIVUS.Tests.Client.Settings
                 await basic.DeactivateAsync(false);
                 await basic.ActivateAsync();
                 Assert.Null(basic.CurrentSpeak);   // the saved device is not plugged in: no selection
+                basic.SetSpeakDevice();   // the list closed with no choice: the saved device stays
+                Assert.Equal("hw:1,0", INIHelper.Read(ConfigPath.INI_Section, ConfigPath.INI_Audio_Speak, ConfigPath.INIPath));
                 await basic.DeactivateAsync(false);
 
                 var shown = new List<string>();
