@@ -353,8 +353,10 @@ namespace FenbeDor.IVUS.Client.Views
                     _timMessageWorkerThread?.ConHangUpBySelf();
                 }
                 else
+                {
                     // 被动加入的一方只清掉本地会诊状态，之后的邀请不再回复忙
                     _timMessageWorkerThread?.ConHangUp();
+                }
                 StopComputeTalkTime();
                 // This removes the periodic meeting records for the session once the call ends.
                 await _localMeetRecorRepository.Delete(_meetupId);
